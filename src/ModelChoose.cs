@@ -1,0 +1,8 @@
+namespace FenbeLio
+{
+	public enum ModelChoose
+	{
+		InputName,
+		ModelChoose
+	}
+}
