@@ -214,8 +214,8 @@ namespace FenbeLio
 			objectTracker.Stop ();
 			foreach (DataSet dataset in dataSets) {
 				// Substring match on the path, so every loaded data set whose path contains the
-				// name is activated.
-				if (dataset.Path.Contains (dataBaseName)) {
+				// name is activated; none while no name is recorded.
+				if (!string.IsNullOrEmpty (dataBaseName) && dataset.Path.Contains (dataBaseName)) {
 					objectTracker.ActivateDataSet (dataset);
 				}
 			}
@@ -328,6 +328,7 @@ namespace FenbeLio
 			for (int y = 0; y < ForegroundTex.height; y++) {
 				for (int x = 0; x < ForegroundTex.width; x++) {
 					Color color1 = ForegroundTex.GetPixel (x , y) * ForegroundTex.GetPixel (x, y).a;
+					color1.a = ForegroundTex.GetPixel (x, y).a;
 					Color color2 = newTexture.GetPixel ((int)(x + Offset.x), (int)(y + Offset.y)) * (1 - color1.a);
 					newTexture.SetPixel ((int)(x + Offset.x), (int)(y + Offset.y), color1 + color2);
 				}
@@ -342,7 +343,7 @@ namespace FenbeLio
 			byte[] bytes = texture4Save.EncodeToPNG ();
 			// Names resolve only to the second, so two saves in the same second write the same
 			// file.
-			string fileName = path + "/Photo_" + System.DateTime.Now.ToString ("MMddhhmmss") + ".jpg";
+			string fileName = path + "/Photo_" + System.DateTime.Now.ToString ("MMddHHmmss") + ".png";
 
 			ImgFilePath = fileName;
 			File.WriteAllBytes (fileName, bytes);
@@ -401,7 +402,7 @@ namespace FenbeLio
 			if (actDataSets.Count > 0) {
 				string path =actDataSets.ElementAt (0).Path;
 				string name = path.Substring (path.LastIndexOf ("/") + 1);
-				return name.TrimEnd ((".xml").ToCharArray ());
+				return name.EndsWith (".xml") ? name.Remove (name.Length - 4) : name;
 			} else {
 				return string.Empty;
 			}

@@ -97,6 +97,9 @@ namespace FenbeLio.Tests
 			Assert.Equal ((1080, 1920, TextureFormat.RGB24), (photo.width, photo.height, photo.format));
 			SixLabors.ImageSharp.IImageInfo png = SixLabors.ImageSharp.Image.Identify (Photos ().Single ());
 			Assert.Equal ((1080, 1920), (png.Width, png.Height));
+			Assert.EndsWith (".png", Photos ().Single ());
+			DateTime taken = DateTime.ParseExact (Path.GetFileNameWithoutExtension (Photos ().Single ()).Substring (6), "MMddHHmmss", null);
+			Assert.InRange ((DateTime.Now - taken).TotalSeconds, 0, 5);
 		}
 
 		[Fact]
@@ -137,7 +140,8 @@ namespace FenbeLio.Tests
 		[Fact]
 		public void KeyG_ReloadsOnlyDataSetsHoldingRecordedName ()
 		{
-			VuforiaARController.Instance.Start ("Vuforia/Other.xml", "Vuforia/FenbeLio.xml");
+			VuforiaARController.Instance.Start ("Vuforia/Model.xml", "Vuforia/FenbeLio.xml");
+			Assert.Equal ("Model", Manager.GetActiveDatasetName ());
 			Run ("key G");
 			ObjectTracker tracker = TrackerManager.Instance.GetTracker<ObjectTracker> ();
 			Assert.Equal (new[] { "Vuforia/FenbeLio.xml" }, tracker.GetActiveDataSets ().Select (d => d.Path));
@@ -163,10 +167,11 @@ namespace FenbeLio.Tests
 			Texture2D background = new Texture2D (6, 4, TextureFormat.ARGB32, false);
 			background.SetPixels (Enumerable.Repeat (red, 24).ToArray ());
 			Texture2D foreground = new Texture2D (2, 2, TextureFormat.ARGB32, false);
-			foreground.SetPixels (new[] { blue, blue, blue, new Color (0, 1, 0, 0) });
+			foreground.SetPixels (new[] { blue, new Color (0, 1, 0, 0.5f), blue, new Color (0, 1, 0, 0) });
 			Texture2D merged = Manager.MergePictures (background, foreground);
 			Assert.Equal (blue, merged.GetPixel (2, 1));
 			Assert.Equal (red, merged.GetPixel (3, 2));
+			Assert.Equal (new Color (0.5f, 0.5f, 0, 1), merged.GetPixel (3, 1));
 			Assert.Equal (red, merged.GetPixel (1, 1));
 		}
 
