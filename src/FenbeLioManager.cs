@@ -103,7 +103,7 @@ namespace FenbeLio
 		void Update ()
 		{
 			if (Input.GetKeyDown(KeyCode.G)) {
-				LoadTraker ();
+				LoadTracker ();
 			}			
 			// Mirrors the stored flag every frame; reads 0 while the key has never been set.
 			Test = PlayerPrefs.GetInt ("ASSETBUNDLES_DOWNLOADED", 0);
@@ -199,7 +199,7 @@ namespace FenbeLio
 			bAROnOff = false;
 		}
 		 
-		public void LoadTraker ()
+		public void LoadTracker ()
 		{
 			Debug.Log ("Load_Tracker");
 			ObjectTracker objectTracker = TrackerManager.Instance.GetTracker<ObjectTracker> ();
@@ -223,7 +223,7 @@ namespace FenbeLio
 		}
 
 		/// <summary>
-		/// Leaves the tracker stopped with no active data set, until LoadTraker runs.
+		/// Leaves the tracker stopped with no active data set, until LoadTracker runs.
 		/// </summary>
 		public void UnLoadTracker ()
 		{
@@ -292,7 +292,7 @@ namespace FenbeLio
 			// One frame passes between unloading and reloading the data sets.
 			UnLoadTracker ();
 			yield return null;
-			LoadTraker ();
+			LoadTracker ();
 		}
 
 		//第一次初始化需要关闭AR
@@ -307,7 +307,7 @@ namespace FenbeLio
 		{
 			// Set first so that later TurnOff_Vuforia calls are not skipped by their guard.
 			bAROnOff = true;
-			// Records the startup data set's name before deactivating it, so LoadTraker can find
+			// Records the startup data set's name before deactivating it, so LoadTracker can find
 			// it again. This replaces the serialized value.
 			dataBaseName = GetActiveDatasetName();
 			UnLoadTracker ();
