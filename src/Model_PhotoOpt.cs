@@ -84,7 +84,7 @@ namespace FenbeLio
 
 		void Btn_Moments_OnClick (GameObject btn)
 		{
-			FenbeLioManager.instance.shareManager.Share2WeChatFavorites (imgFilePath);
+			FenbeLioManager.instance.shareManager.Share2WeChatMoments (imgFilePath);
 		}
 
 		// Back to the photo screen to take another.

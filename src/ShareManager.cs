@@ -42,9 +42,9 @@ namespace FenbeLio
 		/// <summary>
 		/// Same content as Share2Wechat, sent to WeChatMoments instead of WeChat.
 		/// </summary>
-		public void Share2WeChatFavorites (string strImgFilePath)
+		public void Share2WeChatMoments (string strImgFilePath)
 		{
-			Debug.Log ("Share2WeChatFavorites:" + strImgFilePath);
+			Debug.Log ("Share2WeChatMoments:" + strImgFilePath);
 			ShareContent content = new ShareContent ();
 			content.SetImagePath (strImgFilePath);
 			content.SetContentType (ContentType.Image);
