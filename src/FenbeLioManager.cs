@@ -66,7 +66,7 @@ namespace FenbeLio
 		public bool bARTrackFound;
 
 		public int modelID;
-		public int Test;
+		public int assetBundlesDownloaded;
 
 		void Awake ()
 		{
@@ -106,7 +106,7 @@ namespace FenbeLio
 				LoadTracker ();
 			}			
 			// Mirrors the stored flag every frame; reads 0 while the key has never been set.
-			Test = PlayerPrefs.GetInt ("ASSETBUNDLES_DOWNLOADED", 0);
+			assetBundlesDownloaded = PlayerPrefs.GetInt ("ASSETBUNDLES_DOWNLOADED", 0);
 		}
 
 		#region GameManager

@@ -181,7 +181,7 @@ namespace FenbeLio.Tests
 			PlayerPrefs.SetInt ("ASSETBUNDLES_DOWNLOADED", 1);
 			Run ("");
 			PlayerPrefs.SetInt ("ASSETBUNDLES_DOWNLOADED", 0);
-			Assert.Equal (1, Manager.Test);
+			Assert.Equal (1, Manager.assetBundlesDownloaded);
 		}
 	}
 }
