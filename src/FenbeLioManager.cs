@@ -206,8 +206,7 @@ namespace FenbeLio
 			// Snapshot of the active sets so that deactivating them does not change the sequence
 			// being looped over.
 			IEnumerable<DataSet> dataSets = objectTracker.GetDataSets ();
-            IEnumerable<DataSet> actDataSets =objectTracker.GetActiveDataSets();
-			var actDataSetsList =actDataSets.ToList();
+			var actDataSetsList = objectTracker.GetActiveDataSets ().ToList ();
 			foreach (DataSet item in actDataSetsList) {
 				objectTracker.DeactivateDataSet (item);
 			}
@@ -229,9 +228,7 @@ namespace FenbeLio
 		{
 			Debug.Log ("Unload_Tracker");
 			ObjectTracker objectTracker = TrackerManager.Instance.GetTracker<ObjectTracker> ();
-            IEnumerable<DataSet> dataSets = objectTracker.GetDataSets();
-            IEnumerable<DataSet> actDataSets = objectTracker.GetActiveDataSets();
-			var actDataSetsList = actDataSets.ToList ();
+			var actDataSetsList = objectTracker.GetActiveDataSets ().ToList ();
 
 			foreach (DataSet item in actDataSetsList) {
 				Debug.Log("@" + item.Path);
@@ -269,10 +266,9 @@ namespace FenbeLio
 			// frame.
 			yield return new WaitForEndOfFrame ();
 			// Screen-sized and without alpha; on a 1080x1920 screen the photo is 1080x1920 RGB.
-			Texture2D text2DScreen = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
-			text2DScreen.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
-			text2DScreen.Apply ();
-			text2DPhoto = text2DScreen;
+			text2DPhoto = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
+			text2DPhoto.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
+			text2DPhoto.Apply ();
 			// Restores the UI layer. WaterMark is always cleared afterwards, whatever the mask
 			// held before.
 			UICamera.cullingMask |= (1 << LayerMask.NameToLayer("UI"));

@@ -152,9 +152,7 @@ namespace FenbeLio
 		string GetDateString ()
 		{
 			// Month and day are not zero-padded, so a single-digit month gives one digit.
-			string strDate =
-				DateTime.Now.Year.ToString () + "年" + DateTime.Now.Month + "月" + DateTime.Now.Day + "日";
-			return strDate;
+			return DateTime.Now.Year.ToString () + "年" + DateTime.Now.Month + "月" + DateTime.Now.Day + "日";
 		}
 	}
 }
