@@ -14,7 +14,7 @@ namespace FenbeLio.Tests
 	/// The scene and the singletons are static, so all the tests sit in this one class and run one at a time,
 	/// each on a scene of its own built as the example builds it.
 	/// </summary>
-	public class JobTests : IDisposable
+	public class FenbeLioTests : IDisposable
 	{
 		const string album = "/storage/emulated/0/DCIM/Photos/";
 		TextWriter console = Console.Out;
@@ -22,7 +22,7 @@ namespace FenbeLio.Tests
 
 		static FenbeLioManager Manager => FenbeLioManager.instance;
 
-		public JobTests ()
+		public FenbeLioTests ()
 		{
 			Console.SetOut (output);
 			Program.Init_Scene ();
